@@ -57,9 +57,16 @@ namespace MSCOMM32
                     procInfo.Verb = "runas";
                     proc.StartInfo = procInfo;
                     proc.Start();
+                    // The success message waits for the script to end; a script that fails is
+                    // shown as an error.
+                    proc.WaitForExit();
+                    var exitCode = proc.ExitCode;
+                    proc.Close();
+                    if (exitCode != 0)
+                    {
+                        throw new Exception("MSCOMM32.cmd ended with exit code " + exitCode);
+                    }
 
-                    // Start returns without waiting, so this message appears while the script may
-                    // still be running.
                     MessageBox.Show("MSCOMM32.OCX update was successful", "MSCOMM32.OCX Update", MessageBoxButtons.OKCancel, MessageBoxIcon.Information);
                 }
                 catch (Exception e)
