@@ -22,6 +22,7 @@ namespace MSCOMM32
                     if (STARLOGV4 != null)
                     {
                         STARLOGV4.SetValue("MAX_COMM_PORT", "64");
+                        STARLOGV4.Close();
                     }
 
                     var TempPath = Path.GetTempPath();
@@ -29,7 +30,10 @@ namespace MSCOMM32
                     // run.
                     using (FileStream fsSrc = new FileStream(TempPath + "MSCOMM32.OCX", FileMode.Create, FileAccess.ReadWrite))
                     {
-                        Assembly.GetExecutingAssembly().GetManifestResourceStream("MSCOMM32.MSCOMM32.OCX").CopyTo(fsSrc);
+                        using (Stream resource = Assembly.GetExecutingAssembly().GetManifestResourceStream("MSCOMM32.MSCOMM32.OCX"))
+                        {
+                            resource.CopyTo(fsSrc);
+                        }
                         fsSrc.Close();
                     }
 
@@ -38,11 +42,17 @@ namespace MSCOMM32
                         var is64Bit = Environment.Is64BitOperatingSystem;
                         if (is64Bit == false)
                         {
-                            Assembly.GetExecutingAssembly().GetManifestResourceStream("MSCOMM32.x86.cmd").CopyTo(fsDst);
+                            using (Stream resource = Assembly.GetExecutingAssembly().GetManifestResourceStream("MSCOMM32.x86.cmd"))
+                            {
+                                resource.CopyTo(fsDst);
+                            }
                         }
                         else if (is64Bit == Resume)
                         {
-                            Assembly.GetExecutingAssembly().GetManifestResourceStream("MSCOMM32.x64.cmd").CopyTo(fsDst);
+                            using (Stream resource = Assembly.GetExecutingAssembly().GetManifestResourceStream("MSCOMM32.x64.cmd"))
+                            {
+                                resource.CopyTo(fsDst);
+                            }
                         }
                         fsDst.Close();
                     }
